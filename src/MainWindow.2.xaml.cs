@@ -7,7 +7,7 @@ using Flow.Core.Utilities;
 using Flow.Core.WinSDKHelpers;
 using FlowTraySkin;
 using FlowTray.Commands;
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using Microsoft.Win32;
 using System;
 using System.Globalization;
@@ -98,6 +98,7 @@ namespace FlowTray
                 try
                 {
                     mTaskBar = (TaskbarIcon)FindResource("FlowNotifyIcon");
+                    mTaskBar.ForceCreate(false);
                     mTaskBar.ToolTipText = mSkin.BrandingString;
                     mTaskBar.DataContext = mCommands;
                 }
