@@ -8,7 +8,7 @@ namespace FlowTray.Commands
     /// </summary>
     public class CommandBase
     {
-        public ICommand CloseWindow { get { return _closeWindow ?? (_closeWindow = new ShowDisconnectedDevicesCommand()); } }
+        public ICommand CloseWindow { get { return _closeWindow ?? (_closeWindow = new CloseWindowCommand()); } }
         public ICommand SetDefaultDevice { get { return _setDefaultDevice ?? (_setDefaultDevice = new SetDefaultDeviceCommand()); } }
         public ICommand SetDefaultCommDevice { get { return _setDefaultCommDevice ?? (_setDefaultCommDevice = new SetDefaultComDeviceCommand()); } }
         public ICommand ShowDisconnectedDevices { get { return _showDisconnectedDevices ?? (_showDisconnectedDevices = new ShowDisconnectedDevicesCommand()); } }
