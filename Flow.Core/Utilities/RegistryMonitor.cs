@@ -50,11 +50,7 @@ namespace Flow.Core.Utilities
 
         private object Read()
         {
-            using (RegistryKey baseKey = RegistryKey.OpenBaseKey(_hive, RegistryView.Default))
-            using (RegistryKey subKey = baseKey.OpenSubKey(_registryKey))
-            {
-                return subKey?.GetValue(_registryValueName);
-            }
+            return RegistryUtils.ReadValue(_hive, _registryKey, _registryValueName);
         }
     }
 }

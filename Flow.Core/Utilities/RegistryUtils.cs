@@ -29,14 +29,22 @@ namespace Flow.Core.Utilities
         /// </summary>
         public static bool ReadInt32(RegistryHive hive, string key, string name, ref int value)
         {
+            object data = ReadValue(hive, key, name);
+            if (data == null)
+                return false;
+            value = (int)data;
+            return true;
+        }
+
+        /// <summary>
+        /// Null when the key or the value is missing.
+        /// </summary>
+        internal static object ReadValue(RegistryHive hive, string key, string name)
+        {
             using (RegistryKey baseKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default))
             using (RegistryKey subKey = baseKey.OpenSubKey(key))
             {
-                object data = subKey?.GetValue(name);
-                if (data == null)
-                    return false;
-                value = (int)data;
-                return true;
+                return subKey?.GetValue(name);
             }
         }
 
