@@ -259,12 +259,12 @@ namespace FlowTray
                         // directions; unplugged rows have no volume link.
                         if (!flowDevice.IsUnplugged)
                         {
-                            mEndpointVol[i].slider = (System.Windows.Controls.Slider)template.FindName("sliderVolume", presenter);;
-                            mEndpointVol[i].slider.ValueChanged += mEndpointVol[i].sliderVolume_ValueChanged;
-                            flowDevice.epVolume.ExternalVolumeChanged += mEndpointVol[i].externalVolume_ValueChanged;
+                            endpointVolume.slider = (System.Windows.Controls.Slider)template.FindName("sliderVolume", presenter);;
+                            endpointVolume.slider.ValueChanged += endpointVolume.sliderVolume_ValueChanged;
+                            flowDevice.epVolume.ExternalVolumeChanged += endpointVolume.externalVolume_ValueChanged;
                             // Set after both handlers are attached, so the slider starts at the
                             // device's current volume.
-                            mEndpointVol[i].slider.Value = flowDevice.epVolume.Volume;
+                            endpointVolume.slider.Value = flowDevice.epVolume.Volume;
                         }
                     }
 
@@ -474,6 +474,8 @@ namespace FlowTray
                 btnAddExpand.Visibility = Visibility.Hidden;
             }
 
+            // A click during an animation stops the running timer first, so only one ever runs.
+            resize?.Stop();
             resize = new System.Timers.Timer(5);
 
             if (show) { resize.Elapsed += new ElapsedEventHandler(Expand); }
@@ -486,9 +488,10 @@ namespace FlowTray
         void Collapse(object sender, ElapsedEventArgs e)
         {
             // System.Timers.Timer raises Elapsed on a pool thread, so width changes are marshalled
-            // to the dispatcher.
+            // to the dispatcher. A tick still queued when its timer was stopped is dropped there.
             Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new Action(() =>
             {
+                if (!((System.Timers.Timer)sender).Enabled) return;
                 if (bdrAdd.Width > 0)
                 {
                     bdrAdd.Width -= 8;
@@ -513,6 +516,7 @@ namespace FlowTray
         {
             Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new Action(() =>
             {
+                if (!((System.Timers.Timer)sender).Enabled) return;
                 if (bdrAdd.Width < 400)
                 {
                     bdrAdd.Width += 8;

@@ -122,6 +122,12 @@ namespace FlowTray.Tests
         }
 
         [Fact]
+        public void TheTrayMenusExitIsTheCloseCommandNotTheListToggle()
+        {
+            Assert.IsType<Commands.CloseWindowCommand>(new Commands.CommandBase().CloseWindow);
+        }
+
+        [Fact]
         public void AnEndpointUnpluggedReachesTheReloadListCallback()
         {
             var reloaded = new ManualResetEventSlim();
