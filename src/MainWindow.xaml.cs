@@ -72,14 +72,14 @@ namespace FlowTray
                 // for xaml variables not to be changed (e.g. fallback), 
                 // need to attach using datacontext variables (for binding)
                 SetWindowPosition();
-                btnDev.DataContext = (string)@"pack://application:,,,/FlowTraySkin;component/Resources/Images/Dev.png";
-                btnMic.DataContext = (string)@"pack://application:,,,/FlowTraySkin;component/Resources/Images/Mic.png";
-                btnSpk.DataContext = (string)@"pack://application:,,,/FlowTraySkin;component/Resources/Images/MuteOff.png";
-                btnEpConnected.DataContext = (bool)false; // first startup
-                imgEndpointDropdown.DataContext = (bool)false; // first startup
-                btnEpAll.DataContext = (bool)false; // first startup
-                RowEp1.DataContext = (bool)false; // first startup
-                RowEp2.DataContext = (bool)false; // first startup
+                btnDev.DataContext = @"pack://application:,,,/FlowTraySkin;component/Resources/Images/Dev.png";
+                btnMic.DataContext = @"pack://application:,,,/FlowTraySkin;component/Resources/Images/Mic.png";
+                btnSpk.DataContext = @"pack://application:,,,/FlowTraySkin;component/Resources/Images/MuteOff.png";
+                btnEpConnected.DataContext = false; // first startup
+                imgEndpointDropdown.DataContext = false; // first startup
+                btnEpAll.DataContext = false; // first startup
+                RowEp1.DataContext = false; // first startup
+                RowEp2.DataContext = false; // first startup
 
                 // get profile value
                 int value = -1;
@@ -150,7 +150,7 @@ namespace FlowTray
         {
             try
             {
-                CommandLine cmdLine = new CommandLine(Environment.GetCommandLineArgs());
+                new CommandLine(Environment.GetCommandLineArgs());
                 
                 // aborted uninstall, kill existing instances of Flow
                 if (CommandLine.UninstallInProgress)
@@ -187,8 +187,7 @@ namespace FlowTray
                     CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(lang);
                 }
                 // determine EXE location
-                string fullPathTemp = Assembly.GetExecutingAssembly().Location;
-                string fullPath = Path.GetDirectoryName(fullPathTemp);
+                string fullPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 // Makes relative paths resolve against the executable's folder, whatever folder it
                 // was started from.
                 Directory.SetCurrentDirectory(fullPath);
@@ -197,7 +196,7 @@ namespace FlowTray
                 // to reload endpoint list
                 AudioMediator.Instance.Register(Messages.ReloadList, (param) => { ResetEndpointList(); });
                 // load UI skin
-                mSkin = new SkinClass(Flow.Core.Localization.LocalizableStrings.NamedStrings.AudioControls);
+                mSkin = new SkinClass(NamedStrings.AudioControls);
                 FlowLog.Log("FlowTray:MainWindow:Initialize()", Severity.Debug, "Branding type=" + mSkin.BrandingType);
                 
                 return true;
@@ -259,7 +258,7 @@ namespace FlowTray
                         // directions; unplugged rows have no volume link.
                         if (!flowDevice.IsUnplugged)
                         {
-                            endpointVolume.slider = (System.Windows.Controls.Slider)template.FindName("sliderVolume", presenter);;
+                            endpointVolume.slider = (System.Windows.Controls.Slider)template.FindName("sliderVolume", presenter);
                             endpointVolume.slider.ValueChanged += endpointVolume.sliderVolume_ValueChanged;
                             flowDevice.epVolume.ExternalVolumeChanged += endpointVolume.externalVolume_ValueChanged;
                             // Set after both handlers are attached, so the slider starts at the
@@ -303,8 +302,7 @@ namespace FlowTray
                 Dispatcher.Invoke(() => GetIcon(icon));
                 return;
             }
-            Uri resourceUri = null;
-            resourceUri = new Uri(
+            Uri resourceUri = new Uri(
                 "pack://application:,,,/FlowTraySkin;component/Resources/Icons/" +
                 (mSkin.BrandingType == 1 ? @"Branding1.ico" : @"Branding2.ico"), UriKind.Absolute);
             mTaskBar.IconSource = BitmapFrame.Create(resourceUri);
@@ -434,12 +432,12 @@ namespace FlowTray
             mCurrentMode = mCurrentMode == 0 ? 1 : 0;
             ResetEndpointList();
 
-            btnEpConnected.DataContext = mCurrentMode == 1 ? true : false;
-            imgEndpointDropdown.DataContext = mCurrentMode == 1 ? true : false;
-            btnEpAll.DataContext = mCurrentMode == 1 ? true : false;
+            btnEpConnected.DataContext = mCurrentMode == 1;
+            imgEndpointDropdown.DataContext = mCurrentMode == 1;
+            btnEpAll.DataContext = mCurrentMode == 1;
 
-            RowEp1.DataContext = mCurrentMode == 1 ? true : false;
-            RowEp2.DataContext = mCurrentMode == 1 ? true : false;
+            RowEp1.DataContext = mCurrentMode == 1;
+            RowEp2.DataContext = mCurrentMode == 1;
         }
 
         private void btnMinimize_Click(object sender, RoutedEventArgs e)
@@ -576,7 +574,7 @@ namespace FlowTray
         private void chkAllowFollower_Click(object sender, RoutedEventArgs e)
         {
             // Stores the checkbox state, treating an undetermined state as false.
-            mDatabase.FollowSkypeLync = chkAllowFollower.IsChecked == true ? true : false;
+            mDatabase.FollowSkypeLync = chkAllowFollower.IsChecked == true;
         }
 
         private void Image_Loaded(object sender, RoutedEventArgs e)
