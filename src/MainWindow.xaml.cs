@@ -35,7 +35,7 @@ namespace FlowTray
 
         public DatabaseAccess mDatabase = new DatabaseAccess();
         public AudioEndpointRepository mEndpoints = new AudioEndpointRepository();
-        public List<EndpointSlider> mEndpointVol = new List<EndpointSlider>();
+        public List<EndpointSlider> mEndpointSliders = new List<EndpointSlider>();
         public TaskbarIcon mTaskBar;
         public SkinClass mSkin;
         public int mCurrentMode;
@@ -107,7 +107,7 @@ namespace FlowTray
                     FlowLog.Log("MainWindow: FindResource exception=", Severity.Error, error);
                 }
 
-                GetIcon(IconStates.Ok);
+                SetTrayIcon(IconStates.Ok);
 
                 imgBranding.DataContext = mSkin.BrandingType;
                 chkAllowFollower.IsChecked = mDatabase.FollowSkypeLync;
@@ -168,10 +168,10 @@ namespace FlowTray
                     OpenSmartAudioGui();
                 }
                 // check if only one instance is open...
-                var currentProcess = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location));
+                var sameNameProcesses = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location));
                 int currentSessionID = Process.GetCurrentProcess().SessionId;
-                var currentsessionProcesses = currentProcess.Where(c => c.SessionId == currentSessionID).ToArray();
-                CommandLine.FlowAlreadyOpen = currentsessionProcesses.Count() > 1;
+                var currentSessionProcesses = sameNameProcesses.Where(c => c.SessionId == currentSessionID).ToArray();
+                CommandLine.FlowAlreadyOpen = currentSessionProcesses.Count() > 1;
                 // A relaunch after an error carries on even while another copy is running.
                 if (CommandLine.FlowAlreadyOpen && !CommandLine.ErrorRelaunch)// if the error relaunch is the case, this should not prematurely abort program
                 {
@@ -221,7 +221,7 @@ namespace FlowTray
             lvEndpoints.ItemsSource = null;
             lvEndpoints.DataContext = null;
             mEndpoints.GetEndpointList();
-            mEndpointVol.Clear();
+            mEndpointSliders.Clear();
 
             // Mode 0 lists active devices and mode 1 lists unplugged ones.
             mEndpoints.mCurrentEndpointList = mCurrentMode == 0 ? mEndpoints.mActiveEndpointList : mEndpoints.mUnpluggedEndpointsList;
@@ -250,20 +250,20 @@ namespace FlowTray
 
                         // Locate the specific item you want in the data template. FindName is your friend!
                         flowDevice.imgProgress = (System.Windows.Controls.Image)template.FindName("imgProgress", presenter);
-                        EndpointSlider endpointVolume = new EndpointSlider();
-                        endpointVolume.endpoint = flowDevice;
-                        mEndpointVol.Add(endpointVolume);
+                        EndpointSlider endpointSlider = new EndpointSlider();
+                        endpointSlider.endpoint = flowDevice;
+                        mEndpointSliders.Add(endpointSlider);
 
                         // Only plugged devices get a slider tied to their endpoint volume, in both
                         // directions; unplugged rows have no volume link.
                         if (!flowDevice.IsUnplugged)
                         {
-                            endpointVolume.slider = (System.Windows.Controls.Slider)template.FindName("sliderVolume", presenter);
-                            endpointVolume.slider.ValueChanged += endpointVolume.sliderVolume_ValueChanged;
-                            flowDevice.epVolume.ExternalVolumeChanged += endpointVolume.externalVolume_ValueChanged;
+                            endpointSlider.slider = (System.Windows.Controls.Slider)template.FindName("sliderVolume", presenter);
+                            endpointSlider.slider.ValueChanged += endpointSlider.sliderVolume_ValueChanged;
+                            flowDevice.epVolume.ExternalVolumeChanged += endpointSlider.externalVolume_ValueChanged;
                             // Set after both handlers are attached, so the slider starts at the
                             // device's current volume.
-                            endpointVolume.slider.Value = flowDevice.epVolume.Volume;
+                            endpointSlider.slider.Value = flowDevice.epVolume.Volume;
                         }
                     }
 
@@ -293,13 +293,13 @@ namespace FlowTray
             }
         }
 
-        public void GetIcon(IconStates icon)
+        public void SetTrayIcon(IconStates icon)
         {
             // if the UI thread is not the thread calling this (reg event)
             if (!Dispatcher.CheckAccess())
             {
                 // then invoke it back to UI thread
-                Dispatcher.Invoke(() => GetIcon(icon));
+                Dispatcher.Invoke(() => SetTrayIcon(icon));
                 return;
             }
             Uri resourceUri = new Uri(
@@ -579,8 +579,8 @@ namespace FlowTray
 
         private void Image_Loaded(object sender, RoutedEventArgs e)
         {
-            Image rect = sender as Image;
-            rect.DataContext = mSkin.BrandingType;
+            Image image = sender as Image;
+            image.DataContext = mSkin.BrandingType;
         }
 
         #region registry callbacks
