@@ -278,18 +278,18 @@ namespace FlowTray
 
         private void ResetPeakImageWidth(object imgProgress) { ((Image)imgProgress).Width = 0; }
 
-        private void UpdateEndpointUIPeak(object imgProgress, float peak, ref int prev)
+        private void UpdateEndpointUIPeak(object imgProgress, float peak, ref int silentTicks)
         {
             if (imgProgress != null)
             {
                 // Scales the peak onto the 320-pixel meter, so a peak of 0.5 draws 160 pixels. Any
-                // sound resets prev to -1; each silent tick then counts up (0, 1, 2, 3), so the
-                // bar clears on the fourth silent tick in a row rather than flickering off on a
-                // single quiet sample.
-                if (peak != 0) { ((Image)imgProgress).Width = peak * 320; prev = -1; } // always make it -1 if there's sound
-                else { prev++; } // increment timer
+                // sound resets silentTicks to -1; each silent tick then counts up (0, 1, 2, 3), so
+                // the bar clears on the fourth silent tick in a row rather than flickering off on
+                // a single quiet sample.
+                if (peak != 0) { ((Image)imgProgress).Width = peak * 320; silentTicks = -1; } // always make it -1 if there's sound
+                else { silentTicks++; } // increment timer
 
-                if (prev > 2) { ((Image)imgProgress).Width = 0; }
+                if (silentTicks > 2) { ((Image)imgProgress).Width = 0; }
             }
         }
 

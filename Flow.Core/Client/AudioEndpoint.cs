@@ -6,7 +6,7 @@ namespace Flow.Core.Client
 
     public class AudioEndpoint
     {
-        public delegate void UpdateEndpointUIDelegate(object imgProgress, float peak, ref int prev);
+        public delegate void UpdateEndpointUIDelegate(object imgProgress, float peak, ref int silentTicks);
 
         /// <summary>
         /// Raised on each tick of the timer with the meter's peak, 0..1; 0 while unplugged.
@@ -30,7 +30,7 @@ namespace Flow.Core.Client
         public DispatcherTimer timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
 
         private readonly MMDevice device;
-        private int prev;
+        private int silentTicks;
 
         internal AudioEndpoint(MMDevice device)
         {
@@ -59,7 +59,7 @@ namespace Flow.Core.Client
         private void Timer_Tick(object sender, EventArgs e)
         {
             float peak = IsUnplugged ? 0 : device.AudioMeterInformation.MasterPeakValue;
-            UpdateEndpointUI?.Invoke(imgProgress, peak, ref prev);
+            UpdateEndpointUI?.Invoke(imgProgress, peak, ref silentTicks);
         }
     }
 }

@@ -102,7 +102,7 @@ namespace FlowTray.Tests
             foreach (AudioEndpoint endpoint in endpoints)
             {
                 endpoint.imgProgress = endpoint.Name;
-                endpoint.UpdateEndpointUI += (object imgProgress, float peak, ref int prev) =>
+                endpoint.UpdateEndpointUI += (object imgProgress, float peak, ref int silentTicks) =>
                 {
                     peaks[(string)imgProgress] = peak;
                     frame.Continue = peaks.Count < 2;
