@@ -384,16 +384,16 @@ namespace FlowTray
                 if (mEndpoints.mCurrentEndpointList[index].IsDefaultPlaybackMulEp ||
                     mEndpoints.mCurrentEndpointList[index].IsDefaultCaptureMulEp)
                 {
-                    cm = (ContextMenu)lvEndpoints.FindResource("Menu2"); // mark as default
+                    cm = (ContextMenu)lvEndpoints.FindResource("SetCommunicationDefaultMenu"); // mark as default
                 }
                 else if (mEndpoints.mCurrentEndpointList[index].IsDefaultPlaybackComEp ||
                     mEndpoints.mCurrentEndpointList[index].IsDefaultCaptureComEp)
                 {
-                    cm = (ContextMenu)lvEndpoints.FindResource("Menu3"); // available to all
+                    cm = (ContextMenu)lvEndpoints.FindResource("SetDefaultDeviceMenu"); // available to all
                 }
                 else
                 {
-                    cm = (ContextMenu)lvEndpoints.FindResource("Menu1"); // available to current
+                    cm = (ContextMenu)lvEndpoints.FindResource("SetBothDefaultsMenu"); // available to current
                 }
 
             }
