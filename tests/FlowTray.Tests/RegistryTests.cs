@@ -78,7 +78,7 @@ namespace FlowTray.Tests
 
             int value;
             Assert.True(changes.TryTake(out value, 5000));
-            Assert.Equal(0x102, value);
+            Assert.Equal((int)(OutputModeValues.Movie | OutputModeValues.Pending), value);
             Thread.Sleep(600);
             Assert.Empty(changes);
         }
